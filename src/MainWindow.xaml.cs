@@ -16,6 +16,7 @@ namespace MotorSkill
             //2. Test and start input modalities
             testAndStartEyeGazeRecording();
             testAndStartVoiceRecording();
+            testAndStartGestureRecording();
             testAndStartGestureRemoteRecording();
             testAndStartEegRecording();
     

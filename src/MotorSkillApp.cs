@@ -534,10 +534,15 @@ namespace MotorSkill
 
         private void onIconMenuConfigClick(Object sender, System.EventArgs e)
         {
+            //Open the config file with the system's program for it
+            Process.Start(new Uri(CONFIG_FILE_NAME).LocalPath);
         }
 
         private void onIconMenuAnalyzeClick(Object sender, System.EventArgs e)
         {
+            //Export today's experiment log to CSV, one line per logged element
+            string experimentFileName = new Uri(EXPERIMENT_PATH + appMainFileName).LocalPath;
+            File.WriteAllLines(Path.ChangeExtension(experimentFileName, ".csv"), File.ReadAllLines(experimentFileName).Where(line => line != "").Select(AppConfig.convertXMLToCSV));
         }
         
         private void onIconMenuExitClick(Object sender, System.EventArgs args)
@@ -1056,7 +1061,7 @@ namespace MotorSkill
             eng.bezelMinX = bezelMinX;
             eng.bezelMaxX = bezelMaxX;
             eng.bezelMinY = bezelMinY;
-            eng.bezelMinY = bezelMinY;
+            eng.bezelMaxY = bezelMaxY;
 
             eng.algorithm = eyeAlgorithm;
             eng.lociRadius = lociRadius / INCH_TO_CM * WPF_DPI;
