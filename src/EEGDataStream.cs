@@ -354,6 +354,11 @@ namespace MotorSkill
                 catch (Exception e)
                 {
                     Console.WriteLine("EmoEngine not found. Maybe the headset is OFF?");
+                    if (engine != null)
+                    {
+                        engine.UserAdded -= new EmoEngine.UserAddedEventHandler(Engine_UserAdded_Event);
+                        engine.AffectivEmoStateUpdated -= new EmoEngine.AffectivEmoStateUpdatedEventHandler(Engine_AffectivEmoUpdate_Event);
+                    }
                     status = false;
                     throw new EEGFailedToOpenException();
                 }
@@ -383,14 +388,16 @@ namespace MotorSkill
         }
 
         /// <summary>
-        /// Does nothing when not open. The engine is disconnected before the polling thread is
-        /// aborted.
+        /// Does nothing when not open. The engine is disconnected and its handlers detached before
+        /// the polling thread is aborted.
         /// </summary>
         public void Close()
         {
             if (status)
             {
                 engine.Disconnect();
+                engine.UserAdded -= new EmoEngine.UserAddedEventHandler(Engine_UserAdded_Event);
+                engine.AffectivEmoStateUpdated -= new EmoEngine.AffectivEmoStateUpdatedEventHandler(Engine_AffectivEmoUpdate_Event);
                 status = false;
                 thread.Abort();
             }

@@ -214,6 +214,7 @@ namespace MotorSkill
 					--ptrFix;
 				}
 				value += fixations.ElementAt(ptrFix).stop;
+				--ptrFix;
 			}
 			return value;
 		}

@@ -53,17 +53,19 @@ namespace MotorSkill
         private Action<MicrophoneDataFrame> callback;
 
         /// <summary>
-        /// Opens and stops a throwaway recorder in the default format only to probe for a device.
+        /// Opens, stops and disposes a throwaway recorder in the default format only to probe for a device.
         /// Any failure becomes MicrophoneFailedToOpenException.
         /// </summary>
         public static void testAvailability()
         {
             try
             {
-                WaveIn waveSourceTest = new WaveIn();
-                waveSourceTest.WaveFormat = new WaveFormat();
-                waveSourceTest.StartRecording();
-                waveSourceTest.StopRecording();
+                using (WaveIn waveSourceTest = new WaveIn())
+                {
+                    waveSourceTest.WaveFormat = new WaveFormat();
+                    waveSourceTest.StartRecording();
+                    waveSourceTest.StopRecording();
+                }
             }
             catch (Exception e)
             {

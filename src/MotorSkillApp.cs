@@ -84,6 +84,7 @@ namespace MotorSkill
 
         
         private IWavePlayer audioAnimationPlayer;
+        private AudioFileReader audioAnimationReader;
 
         //Voice
         public readonly int SAMPLE_RATE = 16000;
@@ -96,7 +97,7 @@ namespace MotorSkill
 
         //Eye
         public static readonly int WPF_DPI = 96;
-        public static readonly double INCH_TO_CM = 2.156;
+        public static readonly double INCH_TO_CM = 2.54;
         public static readonly int WIN_DPI_X = (int)typeof(SystemParameters).GetProperty("DpiX", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
         public static readonly int WIN_DPI_y = (int)typeof(SystemParameters).GetProperty("Dpi", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
         public static readonly double WIN_TO_WPF_X = (double)WPF_DPI / WIN_DPI_X;
@@ -417,8 +418,11 @@ namespace MotorSkill
             windowState = (int)windowStates.OPENING;
 
             //Audio message tone
+			audioAnimationPlayer?.Dispose();
+			audioAnimationReader?.Dispose();
+			audioAnimationReader = new AudioFileReader(new Uri(audioMessageTonePath).LocalPath);
 			audioAnimationPlayer = new WaveOut();
-			audioAnimationPlayer.Init(new AudioFileReader(new Uri(audioMessageTonePath).LocalPath));
+			audioAnimationPlayer.Init(audioAnimationReader);
 			audioAnimationPlayer.Play();
 		}
 
@@ -478,7 +482,7 @@ namespace MotorSkill
             {
                 type = die.NextValue();
             }
-            while (type == feedbackMessages.Last().type);
+            while (type == feedbackMessages.Last().type || (minActiveModality < 0 && (type == (int)FEEDBACK_TYPES.TIP_MIN || type == (int)FEEDBACK_TYPES.TIP_MAX)));
 
             switch (type)
             {
@@ -827,6 +831,7 @@ namespace MotorSkill
 
             waveIn.StopRecording();
             lock (writeLock) writeMore = false;  // avoid Access Violation
+            waveIn.Dispose();
             await streamingCall.WriteCompleteAsync();
             await printResponses;
 
@@ -1207,6 +1212,7 @@ namespace MotorSkill
                 if (eegDataStream.GetContinousInvalidUserCounter() > 25)
                 {
                     log( "error",MODALITIES_NAME[(int)MODALITIES.EEG] + ":Failure: userID was invalid more than 25 times in a row; something is wrong with the handset access subsystem!");
+                    eegDataStream.Close();
 
                     return false;
                 }
@@ -1214,6 +1220,7 @@ namespace MotorSkill
                 if (eegDataStream.GetContinousNullDataPacksCounter() > 25)
                 {
                     log("error", MODALITIES_NAME[(int)MODALITIES.EEG] + ":Failure: data packs were null more than 25 times in a row; something is wrong with the handset pooling!");
+                    eegDataStream.Close();
 
                     return false;
                 }
@@ -1224,6 +1231,7 @@ namespace MotorSkill
             catch (Exception e)
             {
                 log( "error",MODALITIES_NAME[(int)MODALITIES.EEG] + ":" + e.Message);
+                eegDataStream?.Close();
 
                 return false;
             }

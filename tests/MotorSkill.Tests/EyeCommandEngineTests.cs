@@ -8,8 +8,8 @@ namespace MotorSkill.Tests
         // The screen and sizes that EyeCommandEngineFactory is given by the program.
         private const double SCREEN_WIDTH = 1920;
         private const double SCREEN_HEIGHT = 1080;
-        private static readonly double BEZEL_OFFSET = 0.5 / 2.156 * 96;
-        private static readonly double LOCI_RADIUS = 4 / 2.156 * 96;
+        private static readonly double BEZEL_OFFSET = 0.5 / 2.54 * 96;
+        private static readonly double LOCI_RADIUS = 4 / 2.54 * 96;
 
         private static EyeCommandEngine createEngine(string[] dictionary, int algorithm = 1)
         {
@@ -19,7 +19,7 @@ namespace MotorSkill.Tests
             double bezelMaxY = SCREEN_HEIGHT + BEZEL_OFFSET;
             return new EyeCommandEngine
             {
-                inchToCm = 2.156,
+                inchToCm = 2.54,
                 wpfDPI = 96,
                 screenWidth = SCREEN_WIDTH,
                 screenHeight = SCREEN_HEIGHT,
