@@ -84,14 +84,14 @@ namespace MotorSkill
             // A name that is not assembly-qualified is found only in this assembly or mscorlib.
             // Otherwise myType is null and the next line throws.
             Type myType = Type.GetType(namespaceName + "." + type); // Concatenates the basic namespace ex: (MotorSkill) + class name ex:(AppConfig) and converts it to an object.
-            FieldInfo[] myProperties = myType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            int cFields = myProperties.Count();
+            FieldInfo[] myFields = myType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            int cFields = myFields.Count();
             IEnumerable<XAttribute> attributes = element.Attributes();
             int countAttributes = attributes.Count();
             Object[] attr = new Object[countAttributes]; // Create a matrix with length = nVariables in Element
             for (int i = 0; i < cFields; i++)
             {
-                TypeConverter myConverter = System.ComponentModel.TypeDescriptor.GetConverter(myProperties[i].FieldType);
+                TypeConverter myConverter = System.ComponentModel.TypeDescriptor.GetConverter(myFields[i].FieldType);
                 attr[i] = myConverter.ConvertFromString(attributes.ElementAt(i).Value); // Get Element value and converts it to appropriate variable. ex: "1" -> 1
             }
             Object myObject = Activator.CreateInstance(myType, attr); // Pass array to class constructor and create object ex: AppConfig(myArray);

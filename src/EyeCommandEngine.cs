@@ -104,7 +104,7 @@ namespace MotorSkill
 				point.locus = getLocus(point);
 				eyePoints.Add(point);
 				string command = "";
-        long his = 0;
+        long highestFreshness = 0;
 				Fixation currentFixation = isFixation(eyePoints);
 				if (currentFixation != null)
 				{
@@ -138,9 +138,9 @@ namespace MotorSkill
 																		if (dictCommand.Last() == stringCommand.Last() && isSubSequence(dictCommand, stringCommand))
 																		{
 																				long fresh = getFreshness(fixations, dictCommand);
-																				if (his < fresh)
+																				if (highestFreshness < fresh)
 																				{
-																						his = fresh;
+																						highestFreshness = fresh;
 																						command = dictCommand;
 																				}
 																		}

@@ -99,14 +99,14 @@ namespace MotorSkill
         public static readonly int WPF_DPI = 96;
         public static readonly double INCH_TO_CM = 2.54;
         public static readonly int WIN_DPI_X = (int)typeof(SystemParameters).GetProperty("DpiX", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
-        public static readonly int WIN_DPI_y = (int)typeof(SystemParameters).GetProperty("Dpi", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
+        public static readonly int WIN_DPI_Y = (int)typeof(SystemParameters).GetProperty("Dpi", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
         public static readonly double WIN_TO_WPF_X = (double)WPF_DPI / WIN_DPI_X;
-        public static readonly double WIN_TO_WPF_Y = (double)WPF_DPI / WIN_DPI_y;
-        public static readonly double WPF_TO_WIN_x = 1 / WIN_TO_WPF_X;
+        public static readonly double WIN_TO_WPF_Y = (double)WPF_DPI / WIN_DPI_Y;
+        public static readonly double WPF_TO_WIN_X = 1 / WIN_TO_WPF_X;
         public static readonly double WPF_TO_WIN_Y = 1 / WIN_TO_WPF_Y;
 
         public static readonly double BEZEL_OFFSET_X = 0.5 / INCH_TO_CM * WPF_DPI;
-        public static readonly double BEZEL_OFFEST_Y = 0.5 / INCH_TO_CM * WPF_DPI;
+        public static readonly double BEZEL_OFFSET_Y = 0.5 / INCH_TO_CM * WPF_DPI;
 
         private EyeCommandEngine eng;
         public static string[] eyeDictionary;
@@ -218,23 +218,23 @@ namespace MotorSkill
             //4. if start for 1 modality
             if(Environment.GetCommandLineArgs().Length>1)
             {
-                String modalitiesToStar= Environment.GetCommandLineArgs()[1];
+                String modalitiesToStart= Environment.GetCommandLineArgs()[1];
 
-                if(!modalitiesToStar.Contains(MODALITIES_NAME[(int)MODALITIES.EEG]))
+                if(!modalitiesToStart.Contains(MODALITIES_NAME[(int)MODALITIES.EEG]))
                 {
                     appConfig.isEEGInputEnabled = false;
                 }
-                if (!modalitiesToStar.Contains(MODALITIES_NAME[(int)MODALITIES.VOICE]))
+                if (!modalitiesToStart.Contains(MODALITIES_NAME[(int)MODALITIES.VOICE]))
                 {
                     appConfig.isVoiceInputEnabled = false;
                 }
 
-                if (!modalitiesToStar.Contains(MODALITIES_NAME[(int)MODALITIES.GESTURE]))
+                if (!modalitiesToStart.Contains(MODALITIES_NAME[(int)MODALITIES.GESTURE]))
                 {
                     appConfig.isGestureInputEnabled = false;
                 }
 
-                if (!modalitiesToStar.Contains(MODALITIES_NAME[(int)MODALITIES.EYE]))
+                if (!modalitiesToStart.Contains(MODALITIES_NAME[(int)MODALITIES.EYE]))
                 {
                     appConfig.isEyeInputEnabled = false;
                 }
@@ -1040,8 +1040,8 @@ namespace MotorSkill
         {
             double bezelMinX = 0 - BEZEL_OFFSET_X;
 			double bezelMaxX = SCREEN_WIDTH + BEZEL_OFFSET_X;
-            double bezelMinY = 0 - BEZEL_OFFEST_Y;
-            double bezelMaxY = SCREEN_HEIGHT + BEZEL_OFFEST_Y;
+            double bezelMinY = 0 - BEZEL_OFFSET_Y;
+            double bezelMaxY = SCREEN_HEIGHT + BEZEL_OFFSET_Y;
             LociPoint[] lociPoints = {
 				new LociPoint(bezelMinX, bezelMinY),
 				new LociPoint(SCREEN_WIDTH/2, bezelMinY),
@@ -1061,7 +1061,7 @@ namespace MotorSkill
             eng.screenWidth = SCREEN_WIDTH;
             eng.screenHeight = SCREEN_HEIGHT;
             eng.bezelOffsetX = BEZEL_OFFSET_X;
-            eng.bezelOffsetY = BEZEL_OFFEST_Y;
+            eng.bezelOffsetY = BEZEL_OFFSET_Y;
 
             eng.bezelMinX = bezelMinX;
             eng.bezelMaxX = bezelMaxX;
@@ -1418,7 +1418,7 @@ namespace MotorSkill
 		}
         #endregion
 
-        #region UTLITY
+        #region UTILITY
         public bool isFileEnableForWriting(StreamWriter file)
         {
             if (file != null)
