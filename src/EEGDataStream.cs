@@ -379,7 +379,7 @@ namespace MotorSkill
             // Enable data aquisition for this user.
             engine.DataAcquisitionEnable((uint)userID, true);
             // Ask for up to 1 second of buffered data.
-            engine.EE_DataSetBufferSizeInSec((float)EE_BUFF_SIZE);
+            engine.EE_DataSetBufferSizeInSec(EE_BUFF_SIZE);
         }
 
         private void Engine_AffectivEmoUpdate_Event(object sender, EmoStateUpdatedEventArgs e)

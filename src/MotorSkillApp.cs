@@ -197,8 +197,6 @@ namespace MotorSkill
             String month = dateNow.Month.ToString();
             String year = dateNow.Year.ToString();
 
-            long currentTimeMilliseconds = AppConfig.getMsDateTime();
-
             appMainFileName = appConfig.subjectName + "_" + year + "_" + month + "_" + day + ".xml";
             appEEGFileName = appConfig.subjectName + "_" + year + "_" + month + "_" + day + "_EEG.xml";
 
@@ -362,7 +360,7 @@ namespace MotorSkill
             }));
         }
 
-        void showWindow(long _tickTime = ANIMATION_TICK_TIME, long _animationTime = ANIMATION_TIME, long _timeToLive = MAX_TTL, int modalityNumber=5, string message="")
+        void showWindow(long _tickTime = ANIMATION_TICK_TIME, long _animationTime = ANIMATION_TIME, long _timeToLive = MAX_TTL, int modalityNumber=MODALITIES_NUMBER, string message="")
         {
             isActionMessage = true;
 			string audioMessageTonePath = AUDIO_ACTION_PATH;
@@ -789,7 +787,7 @@ namespace MotorSkill
             bool writeMore = true;
             WaveInEvent waveIn = new WaveInEvent();
             waveIn.DeviceNumber = 0;
-            waveIn.WaveFormat = new WaveFormat(16000, 1);
+            waveIn.WaveFormat = new WaveFormat(SAMPLE_RATE, CHANNELS);
             waveIn.DataAvailable +=
                 (object sender, WaveInEventArgs args) =>
                 {
@@ -993,7 +991,7 @@ namespace MotorSkill
 
             this.Dispatcher.Invoke(new Action(() => {
                 //Show window 
-                showWindow( ANIMATION_TICK_TIME, ANIMATION_TIME, MAX_TTL,1, "Touch conectat");
+                showWindow( ANIMATION_TICK_TIME, ANIMATION_TIME, MAX_TTL, (int)MODALITIES.GESTURE, "Touch conectat");
             }));
 
             //set touch to connected
@@ -1006,7 +1004,7 @@ namespace MotorSkill
         {
             this.Dispatcher.Invoke(new Action(() => {
                 //Show window 
-                showWindow(ANIMATION_TICK_TIME, ANIMATION_TIME, MAX_TTL, 1,"Touch deconectat");
+                showWindow(ANIMATION_TICK_TIME, ANIMATION_TIME, MAX_TTL, (int)MODALITIES.GESTURE, "Touch deconectat");
             }));
 
             //set touch to disconnected
